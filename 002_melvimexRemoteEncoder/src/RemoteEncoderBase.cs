@@ -1,0 +1,7 @@
+using System;
+
+namespace melvimex.RemoteEncoder {
+    public abstract class RemoteEncoderBase : MarshalByRefObject {
+        public void checkConnection() { }
+    }
+}
