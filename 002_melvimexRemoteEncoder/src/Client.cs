@@ -12,7 +12,7 @@ namespace melvimex.RemoteEncoder {
     public static class Client {
         public static void initialize() {
             var c = new IpcChannel();
-            ChannelServices.RegisterChannel(c, true);
+            ChannelServices.RegisterChannel(c, (object)c is ISecurableChannel);
 
             WellKnownClientTypeEntry entry = new WellKnownClientTypeEntry(typeof(WmvRemoteEncoder), Url.WmvEncoder);
             RemotingConfiguration.RegisterWellKnownClientType(entry);

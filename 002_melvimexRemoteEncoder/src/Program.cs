@@ -31,7 +31,7 @@ namespace melvimex.RemoteEncoder {
                 {"exclusiveAddressUse", false}
             };
             var channel = new IpcChannel(settings, cp, sp);
-            ChannelServices.RegisterChannel(channel, true);
+            ChannelServices.RegisterChannel(channel, (object)channel is ISecurableChannel);
             RemotingConfiguration.RegisterWellKnownServiceType(typeof(WmvRemoteEncoder), Url.WmvName, WellKnownObjectMode.Singleton);
             RemotingConfiguration.RegisterWellKnownServiceType(typeof(LfjtsRemoteEncoder), Url.LfjtsName, WellKnownObjectMode.Singleton);
             RemotingConfiguration.RegisterWellKnownServiceType(typeof(Mpeg2BDRemoteEncoder), Url.Mpeg2BDName, WellKnownObjectMode.Singleton);
