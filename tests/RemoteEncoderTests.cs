@@ -15,6 +15,8 @@ namespace melvimex.Tests {
         [Fact]
         public void serverAnswersUntilDisposed() {
             withServer(() => Client.ensureConnection(new WmvRemoteEncoder()));
+            // the handle of a server that has already exited disposes quietly
+            withServer(() => { Thread.Sleep(200); Client.killServer(); });
         }
 
         [Fact]

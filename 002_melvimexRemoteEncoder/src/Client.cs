@@ -71,7 +71,11 @@ namespace melvimex.RemoteEncoder {
 
         private sealed class ServerKiller : IDisposable {
             public void Dispose() {
-                killServer();
+                try {
+                    killServer();
+                } catch (TimeoutException) {
+                    // the server has already exited
+                }
             }
         }
     }
